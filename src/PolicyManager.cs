@@ -582,12 +582,6 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
         /// </summary>
         private void InitializeScripts()
         {
-            // The dataset is rebuilt here on first use and after every reset by the event
-            // handlers.
-            if (Utilities.FeatureStateDataSet == null)
-            {
-                Utilities.FeatureStateDataSet = GetFeatureStateDataSet();
-            }
             var installDetails = CentralDataStore.GetInstallDetailsAsync().GetAsyncResult();
             var licenseType = installDetails.ProjectType;
             //validate feature scripts only if feature state is null. Else its validated previously.
@@ -604,6 +598,12 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                     // right after this call.
                     scriptWrapper.LoadAndCompileScripts(licenseType, subClientType);
                 }
+            }
+            // The dataset is rebuilt here on first use and after every reset by the event
+            // handlers; it is built after the validation, whose package refresh resets it.
+            if (Utilities.FeatureStateDataSet == null)
+            {
+                Utilities.FeatureStateDataSet = GetFeatureStateDataSet();
             }
         }
 

@@ -46,52 +46,52 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
         /// <summary>
         /// Diagnostic script file name
         /// </summary>
-        public const string HWDiagnosticScriptsFileName = @"Config\HWDiagnosticScripts.json";        
+        public const string HWDiagnosticScriptsFileName = @"Config/HWDiagnosticScripts.json";        
 
         /// <summary>
         /// Base file Script.
         /// </summary>
-        public const string BaseFeatureStateScriptFileName = @"Config\BaseFeatureState.csx";
+        public const string BaseFeatureStateScriptFileName = @"Config/BaseFeatureState.csx";
 
         /// <summary>
         /// Consumer File Script
         /// </summary>
-        public const string ConsumerFeatureStateScriptFileName = @"Config\ConsumerFeatureState.csx";
+        public const string ConsumerFeatureStateScriptFileName = @"Config/ConsumerFeatureState.csx";
 
         /// <summary>
         /// Commercial File script
         /// </summary>
-        public const string CommercialFeatureStateScriptFileName = @"Config\CommercialFeatureState.csx";
+        public const string CommercialFeatureStateScriptFileName = @"Config/CommercialFeatureState.csx";
 
         /// <summary>
         /// Consumer File Script before enrolment
         /// </summary>
-        public const string UnconfiguredFeatureStateScriptFileName = @"Config\UnconfigureCommercialFeatureState.csx";
+        public const string UnconfiguredFeatureStateScriptFileName = @"Config/UnconfigureCommercialFeatureState.csx";
 
         /// <summary>
         /// Policy file name
         /// </summary>
-        public const string PolicyFileName = @"Config\Policy.xml";
+        public const string PolicyFileName = @"Config/Policy.xml";
 
         /// <summary>
         /// Wac notification defaault card for consumer devices.
         /// </summary>
-        public const string WacNotificationScriptFileNameConsumer = @"Notification\Inbuilt\ConsumerWacNotification.csx";
+        public const string WacNotificationScriptFileNameConsumer = @"Notification/Inbuilt/ConsumerWacNotification.csx";
 
         /// <summary>
         /// Inbuilt cards for consumer devices
         /// </summary>
-        public const string CardScriptFileNameConsumer = @"Notification\Inbuilt\ConsumerCardDetails.csx";
+        public const string CardScriptFileNameConsumer = @"Notification/Inbuilt/ConsumerCardDetails.csx";
 
         /// <summary>
         /// Wac notification default card for commercial devices.
         /// </summary>
-        public const string WacNotificationScriptFileNameCommercial = @"Notification\Inbuilt\CommercialWacNotification.csx";
+        public const string WacNotificationScriptFileNameCommercial = @"Notification/Inbuilt/CommercialWacNotification.csx";
 
         /// <summary>
         /// Inbuilt cards for commercial devices
         /// </summary>
-        public const string CardScriptFileNameCommercial = @"Notification\Inbuilt\CommercialCardDetails.csx";
+        public const string CardScriptFileNameCommercial = @"Notification/Inbuilt/CommercialCardDetails.csx";
 
         /// <summary>
         /// Program data directory
@@ -118,6 +118,15 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                 .Add(EScriptFile.ConsumerWacNotification, WacNotificationScriptFileNameConsumer)
                 .Add(EScriptFile.ConsumerCardDetails, CardScriptFileNameConsumer)
                 .Add(EScriptFile.CommercialWacNotification, WacNotificationScriptFileNameCommercial)
-                .Add(EScriptFile.CommercialCardDetails, CardScriptFileNameCommercial);
+                .Add(EScriptFile.CommercialCardDetails, CardScriptFileNameCommercial)
+                .Add(EScriptFile.AlertPolicy, PolicyFileName)
+                .Add(EScriptFile.DiagnosticScriptMap, HWDiagnosticScriptsFileName)
+                .Add(EScriptFile.HwDiagnosticMapping, HWDiagnosticScriptsFileName)
+                .Add(EScriptFile.Filter, BaseFeatureStateScriptFileName)
+                .Add(EScriptFile.CommercialWac, WacNotificationScriptFileNameCommercial)
+                .Add(EScriptFile.ConsumerWac, WacNotificationScriptFileNameConsumer)
+                .Add(EScriptFile.ConsumerCard, CardScriptFileNameConsumer)
+                .Add(EScriptFile.WacNotification, WacNotificationScriptFileNameCommercial)
+                .Add(EScriptFile.CardDetails, CardScriptFileNameCommercial);
     }
 }

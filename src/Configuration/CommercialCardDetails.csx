@@ -1,0 +1,2 @@
+// Inbuilt cards of commercial devices.
+var cards = new[] { "HardwareScan", "FleetReporting" };

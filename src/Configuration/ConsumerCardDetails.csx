@@ -1,0 +1,2 @@
+// Inbuilt cards of consumer devices.
+var cards = new[] { "HardwareScan", "DriverUpdates" };

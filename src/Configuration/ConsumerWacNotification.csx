@@ -1,0 +1,2 @@
+// Default WAC notification of consumer devices.
+var notification = new { Title = "Welcome", Message = "Your device is ready to use." };
