@@ -102,6 +102,11 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
 
         private IPluginResolver PluginResolver;
 
+        /// <summary>
+        /// Lock for the script and data set caches, so parallel requests validate, download and compile once.
+        /// </summary>
+        private static readonly object _initializeLock = new object();
+
         #endregion Fields
 
         #region Constructor
@@ -331,7 +336,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                 try
                 {
                     //check if script files are validated. If not, validate it.
-                    InitializeScripts();
+                    var featureStateDataSet = InitializeScripts();
                     // FeatureScriptState stays null when validation of any policy file failed and
                     // the refresh did not fix it, so every feature then reports false.
                     if (Utilities.FeatureScriptState == null)
@@ -350,7 +355,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                     }
                     // The script gets the launch context as text, the cached dataset and the
                     // caller's arguments.
-                    result = featureState.Invoke(context.ToString(), Utilities.FeatureStateDataSet, arguments);
+                    result = featureState.Invoke(context.ToString(), featureStateDataSet, arguments);
                     Logger.Debug($"Processing Policy Manager - GetFeatureStateAsync Api for the feature : {feature} returned {result} ");
                 }
                 catch (Exception ex)
@@ -411,7 +416,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                 try
                 {
                     //check if script files are validated. If not, validate it.
-                    InitializeScripts();
+                    var featureStateDataSet = InitializeScripts();
                     if (Utilities.FeatureScriptState == null)
                     {
                         Logger.Error("Error Occurred while reading the script states. Hence returning without processing");
@@ -430,14 +435,14 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
                         // For validatecard the script is invoked twice: once here to save the
                         // details when an update is available, and again below for the value that
                         // is returned.
-                        var cardDetailsWithState = (HashDBDetails)variableScript.Invoke(context.ToString(), Utilities.FeatureStateDataSet, arguments);
+                        var cardDetailsWithState = (HashDBDetails)variableScript.Invoke(context.ToString(), featureStateDataSet, arguments);
                         if (cardDetailsWithState.IsUpdateAvailable)
                         {
                             // save the hashdbdetails object
                             DataAccess.SaveHashDBDetails(cardDetailsWithState);
                         }
                     }
-                    return variableScript.Invoke(context.ToString(), Utilities.FeatureStateDataSet, arguments);
+                    return variableScript.Invoke(context.ToString(), featureStateDataSet, arguments);
                 }
                 catch (Exception ex)
                 {
@@ -580,30 +585,36 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
         /// <summary>
         /// Initialize the scripts
         /// </summary>
-        private void InitializeScripts()
+        /// <returns>The data set the scripts are invoked with</returns>
+        private FeatureStateDataSet InitializeScripts()
         {
-            var installDetails = CentralDataStore.GetInstallDetailsAsync().GetAsyncResult();
-            var licenseType = installDetails.ProjectType;
-            //validate feature scripts only if feature state is null. Else its validated previously.
-            if (Utilities.FeatureScriptState == null)
+            lock (_initializeLock)
             {
-                // Scripts compile only when all required files validate; on failure
-                // FeatureScriptState stays null and the next call validates again.
-                if (ValidatePolicyFiles(licenseType))
+                var installDetails = CentralDataStore.GetInstallDetailsAsync().GetAsyncResult();
+                var licenseType = installDetails.ProjectType;
+                //validate feature scripts only if feature state is null. Else its validated previously.
+                if (Utilities.FeatureScriptState == null)
                 {
-                    var subClientType = CentralDataStore.GetSubClientTypeAsync().GetAsyncResult();
-                    // Load and compile scalable scripts
-                    var scriptWrapper = DependencyContainer.GetService<IScriptWrapper>();
-                    // Compilation is expected to set FeatureScriptState, which the callers check
-                    // right after this call.
-                    scriptWrapper.LoadAndCompileScripts(licenseType, subClientType);
+                    // Scripts compile only when all required files validate; on failure
+                    // FeatureScriptState stays null and the next call validates again.
+                    if (ValidatePolicyFiles(licenseType))
+                    {
+                        var subClientType = CentralDataStore.GetSubClientTypeAsync().GetAsyncResult();
+                        // Load and compile scalable scripts
+                        var scriptWrapper = DependencyContainer.GetService<IScriptWrapper>();
+                        // Compilation is expected to set FeatureScriptState, which the callers check
+                        // right after this call.
+                        scriptWrapper.LoadAndCompileScripts(licenseType, subClientType);
+                    }
                 }
-            }
-            // The dataset is rebuilt here on first use and after every reset by the event
-            // handlers; it is built after the validation, whose package refresh resets it.
-            if (Utilities.FeatureStateDataSet == null)
-            {
-                Utilities.FeatureStateDataSet = GetFeatureStateDataSet();
+                // The dataset is rebuilt here on first use and after every reset by the event
+                // handlers; it is built after the validation, whose package refresh resets it.
+                var featureStateDataSet = Utilities.FeatureStateDataSet;
+                if (featureStateDataSet == null)
+                {
+                    Utilities.FeatureStateDataSet = featureStateDataSet = GetFeatureStateDataSet();
+                }
+                return featureStateDataSet;
             }
         }
 
@@ -702,7 +713,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
             try
             {
                 //check if script files are validated. If not, validate it.
-                InitializeScripts();
+                var featureStateDataSet = InitializeScripts();
                 if (Utilities.FeatureScriptState == null)
                 {
                     Logger.Error("Error Occurred while reading the script states. Hence returning without processing");
@@ -722,7 +733,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
 
                 // loadconfiguration output goes to ProcessTermExtension as a string, and
                 // Convert.ToString turns null into an empty string.
-                return scriptWrapper.ProcessTermExtension(variableScript.Invoke(context, Utilities.FeatureStateDataSet, arguments), deviceDetails, Convert.ToString(loadConfig.Invoke(context, Utilities.FeatureStateDataSet, arguments)));
+                return scriptWrapper.ProcessTermExtension(variableScript.Invoke(context, featureStateDataSet, arguments), deviceDetails, Convert.ToString(loadConfig.Invoke(context, featureStateDataSet, arguments)));
             }
             catch (Exception ex)
             {
