@@ -145,7 +145,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
 
         #endregion
 
-        #region Event & Interupcts
+        #region Event & Interrupts
 
         /// <summary>
         /// Returns the information of the plugin
@@ -842,8 +842,6 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
             // the script paths for that type.
             var scriptDetails = GetScriptFileValueForWacCardAsync().GetAsyncResult();
             var filename = GetWacAndCardFileNameAsync().GetAsyncResult();
-            EScriptFile wacFile = EScriptFile.WacNotification;
-            EScriptFile cardFile = EScriptFile.CardDetails;
 
             FileUtility.MoveFile(Path.Combine(folderPath, filename.wacScript), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[scriptDetails.wac]));
             FileUtility.MoveFile(Path.Combine(folderPath, filename.cardScript), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[scriptDetails.card]));
@@ -851,8 +849,8 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
             {
                 // For consumers the consumer scripts are also copied to the generic WAC and card
                 // paths.
-                FileUtility.MoveFile(Path.Combine(folderPath, "ConsumerWacNotification.csx"), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[wacFile]));
-                FileUtility.MoveFile(Path.Combine(folderPath, "ConsumerCardDetails.csx"), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[cardFile]));
+                FileUtility.MoveFile(Path.Combine(folderPath, "ConsumerWacNotification.csx"), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[EScriptFile.WacNotification]));
+                FileUtility.MoveFile(Path.Combine(folderPath, "ConsumerCardDetails.csx"), Path.Combine(FolderPath.GetFolderPath(EFeaurePath.ScriptFolder, Utilities.ProgramDataDir), Utilities.scriptFileDetails[EScriptFile.CardDetails]));
             }
             else
             {
