@@ -42,15 +42,14 @@ namespace Torritix.SupportAssist.Client.Plugin.Policy
         /// <returns></returns>
         string IDiagnosticsScriptMapper.GetMappedScript(DiagnosticScript diagnosticScript, string scantype, EProjectType projectType)
         {
-            string mappedScript = string.Empty;
             // A match on the Script list is tried first; the product type only has to appear
             // inside an entry, ignoring case.
-            mappedScript = diagnosticScript.ScriptMapping.FirstOrDefault(x => x.Script.Any(script => script.ToString().Equals(scantype, StringComparison.InvariantCultureIgnoreCase)) && x.ProjectType.Any(p => p.ToString().Contains(projectType.ToString(), StringComparison.InvariantCultureIgnoreCase)))?.DiagFileName;
+            string mappedScript = diagnosticScript.ScriptMapping.FirstOrDefault(x => x.Script.Any(script => script.Equals(scantype, StringComparison.InvariantCultureIgnoreCase)) && x.ProjectType.Any(p => p.Contains(projectType.ToString(), StringComparison.InvariantCultureIgnoreCase)))?.DiagFileName;
             if (string.IsNullOrWhiteSpace(mappedScript))
             {
                 // The fallback matches DiagScript instead; if neither finds a match, null is
                 // returned, not an empty string.
-                mappedScript = diagnosticScript.ScriptMapping.FirstOrDefault(x => x.DiagScript.Equals(scantype, StringComparison.InvariantCultureIgnoreCase) && x.ProjectType.Any(p => p.ToString().Contains(projectType.ToString(), StringComparison.InvariantCultureIgnoreCase)))?.DiagFileName;
+                mappedScript = diagnosticScript.ScriptMapping.FirstOrDefault(x => x.DiagScript.Equals(scantype, StringComparison.InvariantCultureIgnoreCase) && x.ProjectType.Any(p => p.Contains(projectType.ToString(), StringComparison.InvariantCultureIgnoreCase)))?.DiagFileName;
             }
 
             return mappedScript;
